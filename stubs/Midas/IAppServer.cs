@@ -1,0 +1,24 @@
+// Stand-in for the interop assembly of the Delphi data-access (MIDAS) type library, which no
+// registry serves: only the IAppServer interface, with the seven members that KNmRepSS implements.
+namespace Midas
+{
+    /// <summary>
+    /// Interfaz de acceso a datos que el cliente MIDAS invoca sobre el servidor de aplicaciones.
+    /// </summary>
+    public interface IAppServer
+    {
+        object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData);
+
+        object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData);
+
+        object AS_DataRequest(string ProviderName, object Data);
+
+        object AS_GetProviderNames();
+
+        object AS_GetParams(string ProviderName, ref object OwnerData);
+
+        object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData);
+
+        void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData);
+    }
+}
