@@ -65,8 +65,9 @@ using KactusDiscovery;
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             // Faults raised by the service reach COM with only their message, while a
-            // communication failure or timeout triggers one reconnect, re-login and retry. A
-            // failure during the retry is not caught here and reaches the caller as it is.
+            // communication failure triggers one reconnect, re-login and retry. A timeout is
+            // reported as the inactivity message, as the service may already have applied the
+            // delta. A failure during the retry is not caught here and reaches the caller as it is.
             try
             {
                 object pdataout = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -90,13 +91,9 @@ using KactusDiscovery;
                     return System.DBNull.Value;
                 return pdataout;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                this.InicializaServer();
-                object pdataout = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (pdataout == null)
-                    return System.DBNull.Value;
-                return pdataout;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -695,14 +692,14 @@ using KactusDiscovery;
         /// </summary>
         private void InicializaServer() //ps_server_inicializar
         {
-            // Rebuilds the channel from the last Set_Appserver values. The previous channel is
-            // replaced without being closed or aborted.
+            // Aborts the lost channel and rebuilds it from the last Set_Appserver values.
+            ((IClientChannel)this.com).Abort();
             this.Set_Appserver(this.g_valueA, this.g_valueB);
 
-            // The re-login runs through the public ProgramLogin, so a connection failure at this
-            // point returns 0 and is treated as success. Only a service result of 1 stops the
-            // retry, raising a COMException that carries the server's error text.
-            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // The re-login runs through the public ProgramLogin, which returns 0 with p_data_out
+            // = 0 on a connection failure. That, or a service result of 1, stops the retry,
+            // raising a COMException that carries the error text.
+            if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
         }//pr_isdServer_inicializar
 

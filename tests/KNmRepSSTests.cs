@@ -3,8 +3,12 @@ namespace KNmRepSSBD.Tests
     using System;
     using System.Net;
     using System.Net.Sockets;
+    using System.Reflection;
     using System.Runtime.InteropServices;
     using System.ServiceModel;
+    using System.ServiceModel.Channels;
+    using System.ServiceModel.Dispatcher;
+    using System.Threading;
     using Xunit;
 
     /// <summary>
@@ -61,6 +65,8 @@ namespace KNmRepSSBD.Tests
             int recs;
             switch (metodo)
             {
+                case "AS_ApplyUpdates":
+                    return this.repositorio.AS_ApplyUpdates("clientes", new byte[] { 1 }, 0, out recs, ref owner);
                 case "AS_GetRecords":
                     this.repositorio.AS_GetRecords("clientes", -1, out recs, 0, "select", ref parametros, ref owner);
                     return owner;
@@ -154,6 +160,32 @@ namespace KNmRepSSBD.Tests
             Assert.Equal(1, recs);
             Assert.Equal("select|", owner);
             Assert.Equal("clientes", this.repositorio.AS_GetProviderNames());
+        }
+
+        [Fact]
+        public void ApplyUpdatesVencidoNoReenviaElDelta()
+        {
+            this.Ingresar();
+            ((ChannelDispatcher)this.host.ChannelDispatchers[0]).Endpoints[0].DispatchRuntime.MessageInspectors.Add(new RespuestaTardia());
+            ((IContextChannel)typeof(KNmRepSS).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this.repositorio)).OperationTimeout = TimeSpan.FromSeconds(1);
+            COMException ex = Assert.Throws<COMException>(() => this.Llamar("AS_ApplyUpdates"));
+            Assert.Contains(Inactividad, ex.Message);
+        }
+
+        /// <summary>
+        /// El servicio ya atendio la llamada, pero su respuesta llega despues del tiempo del cliente.
+        /// </summary>
+        private class RespuestaTardia : IDispatchMessageInspector
+        {
+            public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+            {
+                return null;
+            }
+
+            public void BeforeSendReply(ref Message reply, object correlationState)
+            {
+                Thread.Sleep(2000);
+            }
         }
 
         [Fact]
