@@ -14,9 +14,9 @@ using System.Runtime.InteropServices;
             /// <summary>
             /// Set_Appserver
             /// </summary>
-            /// <param name="valueA">System.String</param>
-            /// <param name="valueB">System.String</param>
-            void Set_Appserver(string valueA, string valueB);
+            /// <param name="pStServidor">System.String</param>
+            /// <param name="pStPuerto">System.String</param>
+            void Set_Appserver(string pStServidor, string pStPuerto);
 
 
             /// <summary>

@@ -45,8 +45,8 @@ using KactusDiscovery;
         /// The two values last passed to Set_Appserver, reused when the channel is rebuilt after a
         /// connection failure.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
 
         #endregion
@@ -694,7 +694,7 @@ using KactusDiscovery;
         {
             // Aborts the lost channel and rebuilds it from the last Set_Appserver values.
             ((IClientChannel)this.com).Abort();
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_servidor, this.g_puerto);
 
             // The re-login runs through the public ProgramLogin, which returns 0 with p_data_out
             // = 0 on a connection failure. That, or a service result of 1, stops the retry,
@@ -706,16 +706,16 @@ using KactusDiscovery;
         /// <summary>
         /// pr_Set_Appserver
         /// </summary>
-        /// <param name="valueA">System.String</param>
-        /// <param name="valueB">System.String</param>
-        public void Set_Appserver(string valueA, string valueB)
+        /// <param name="pStServidor">System.String</param>
+        /// <param name="pStPuerto">System.String</param>
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
             // The values are stored before the channel is built, so a later reconnect reuses them
             // even if this construction throws.
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_servidor = pStServidor;
+            this.g_puerto = pStPuerto;
 
-            this.com = new ServiceWrapper<ServiceReference.IKNmRepSSWCF>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<ServiceReference.IKNmRepSSWCF>(pStServidor, pStPuerto).Channel;
         }//pr_Set_Appserver
 
         private void OnChannelFaulted(Object sender, EventArgs e)

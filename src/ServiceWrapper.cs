@@ -12,12 +12,12 @@ namespace KactusDiscovery
         /// <summary>
         /// ServiceWrapper
         /// </summary>
-        /// <param name="valueA">Nombre del servidor de aplicaciones</param>
-        /// <param name="valueB">Puerto del servidor de aplicaciones</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="pStServidor">Nombre del servidor de aplicaciones</param>
+        /// <param name="pStPuerto">Puerto del servidor de aplicaciones</param>
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
             NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress direccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name);
+            EndpointAddress direccion = new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/" + typeof(T).Name);
             this.Channel = new ChannelFactory<T>(binding, direccion).CreateChannel();
         }//ServiceWrapper
 
