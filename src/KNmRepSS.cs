@@ -97,7 +97,7 @@ using KactusDiscovery;
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             finally
             {
@@ -166,7 +166,7 @@ using KactusDiscovery;
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             finally
             {
@@ -209,11 +209,11 @@ using KactusDiscovery;
             }
             catch (System.TimeoutException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             finally
             {
@@ -245,7 +245,7 @@ using KactusDiscovery;
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
 
@@ -278,7 +278,7 @@ using KactusDiscovery;
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             finally
             {
@@ -315,7 +315,7 @@ using KactusDiscovery;
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             finally
             {
@@ -352,7 +352,7 @@ using KactusDiscovery;
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             finally
             {
@@ -445,15 +445,15 @@ using KactusDiscovery;
             {
                 // Generic does not reconnect; a dropped connection is reported to the caller as
                 // the inactivity message.
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Message);
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + ex.Message);
             }
             finally
             {
@@ -478,15 +478,15 @@ using KactusDiscovery;
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             finally
             {
@@ -511,15 +511,15 @@ using KactusDiscovery;
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             finally
             {
@@ -550,15 +550,15 @@ using KactusDiscovery;
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             finally
             {
@@ -583,15 +583,15 @@ using KactusDiscovery;
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             finally
             {
@@ -616,15 +616,15 @@ using KactusDiscovery;
             }
             catch (CommunicationException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (TimeoutException ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Message);
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             finally
             {
@@ -676,7 +676,7 @@ using KactusDiscovery;
             }
             catch (Exception ex)
             {
-                throw new COMException(Convert.ToString(ex.GetType().FullName) + "  " + Convert.ToString(ex.Message));
+                throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
             finally
             {
