@@ -539,9 +539,8 @@ using KactusDiscovery;
         {
             try
             {
-                object[] pArrPrograma_ = (object[])pArrPrograma;
                 object[] pDataOUT_;
-                this.com.BuscarPathProgramaArreglo(pArrPrograma_, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out pDataOUT_);
                 pDataOUT = pDataOUT_;
             }
             catch (FaultException ex)
@@ -574,8 +573,7 @@ using KactusDiscovery;
         {
             try
             {
-                object[] pArrDevolucion = (object[])pDataIN;
-                return this.com.GenerarRMT(pArrDevolucion);
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -607,8 +605,7 @@ using KactusDiscovery;
         {
             try
             {
-                object[] pArrDevolucion = (object[])pDataIN;
-                this.com.AsignaEmpresa(pArrDevolucion);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
