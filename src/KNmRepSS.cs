@@ -687,7 +687,7 @@ using KactusDiscovery;
         /// <summary>
         /// Inicializa el servidor
         /// </summary>
-        private void InicializaServer() //ps_server_inicializar
+        private void InicializaServer()
         {
             // Aborts the lost channel and rebuilds it from the last Set_Appserver values.
             ((IClientChannel)this.com).Abort();
@@ -698,10 +698,10 @@ using KactusDiscovery;
             // raising a COMException that carries the error text.
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1 || g_data_out is int)
                 throw new COMException(g_Txterror);
-        }//pr_isdServer_inicializar
+        }//InicializaServer
 
         /// <summary>
-        /// pr_Set_Appserver
+        /// Set_Appserver
         /// </summary>
         /// <param name="pStServidor">System.String</param>
         /// <param name="pStPuerto">System.String</param>
@@ -713,7 +713,7 @@ using KactusDiscovery;
             this.g_puerto = pStPuerto;
 
             this.com = new ServiceWrapper<ServiceReference.IKNmRepSSWCF>(pStServidor, pStPuerto).Channel;
-        }//pr_Set_Appserver
+        }//Set_Appserver
 
         private void OnChannelFaulted(Object sender, EventArgs e)
         {
@@ -738,7 +738,7 @@ using KactusDiscovery;
 
         #endregion
 
-    }//KNmRepSSBD
+    }//KNmRepSS
 
 }
 #pragma warning restore 1591
