@@ -36,7 +36,7 @@ using KactusDiscovery;
         /// </summary>
         private object g_data_in;
         /// <summary>
-        /// These three fields receive the output of the automatic re-login in InicializaServer and
+        /// These two fields receive the output of the automatic re-login in InicializaServer and
         /// are not read anywhere else.
         /// </summary>
         private object g_data_out;
