@@ -682,7 +682,7 @@ using KactusDiscovery;
 
         #endregion
 
-        #region Metodos press auxiliares
+        #region Metodos auxiliares
 
         /// <summary>
         /// Inicializa el servidor
